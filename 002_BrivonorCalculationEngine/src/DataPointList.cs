@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 namespace Brivonor.CalculationEngine
 {
   [DataContract]
-  public class DataPointList : IList<DataPoint>
+  public partial class DataPointList : IList<DataPoint>
   {
     #region Public Static Fields
 
@@ -496,16 +496,10 @@ namespace Brivonor.CalculationEngine
 
     public void ShallowCopyWithFlagFilter(DataPointList dataPointList, uint validFlagMask, uint invalidFlagMask)
     {
-      bool dirtyValueRange = false;
-
       m_isShallowCopy = true;
       m_parentDataItem = dataPointList.ParentDataItem;
 
-      if (!IsEmpty)
-      {
-        m_dataPoints.Clear();
-        dirtyValueRange = true;
-      }
+      m_dataPoints.Clear();
 
       foreach (DataPoint dataPoint in dataPointList)
       {
@@ -517,10 +511,7 @@ namespace Brivonor.CalculationEngine
         }
       }
 
-      // The range is dirtied only if old points were cleared. A list that was empty before keeps
-      // whatever null or cached min and max it already had.
-      if (dirtyValueRange)
-        DirtyValueRange();
+      DirtyValueRange();
     }
 
     /// <summary>
@@ -645,8 +636,8 @@ namespace Brivonor.CalculationEngine
             }
           }
 
-          //if all the source data is copied, the min and max values will be the same as the source
-          if (copyMode != DataPointListCopyMode.DeepWithTimesOnly && timeRange.IsAllData)
+          //if all the source data is copied with its values, the min and max values will be the same as the source
+          if ((copyMode == DataPointListCopyMode.Deep || copyMode == DataPointListCopyMode.Shallow) && timeRange.IsAllData)
           {
             m_minValue = sourceDataPointList.MinValue;
             m_maxValue = sourceDataPointList.MaxValue;

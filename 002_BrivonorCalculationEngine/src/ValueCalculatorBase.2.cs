@@ -7,17 +7,12 @@ namespace Brivonor.CalculationEngine {
     /// <summary>
     /// This calculator imitates the base of a scalar data item calculator.
     /// </summary>
-    public abstract class ValueCalculatorBase {
+    public abstract partial class ValueCalculatorBase {
         /// <summary>
         /// Used by the calculation manager to set the dependency graph - is null if
         /// not set.
         /// </summary>
         internal IDictionary<string, DataPointList> Graph { get; set; }
-
-        /// <summary>
-        /// This is the data item manager to use to get extra data points in calculation.
-        /// </summary>
-        internal IDataItemManager DataItemManager { get; set; }
 
         /// <summary>
         /// Incorrect input No input has been given.
@@ -66,19 +61,6 @@ namespace Brivonor.CalculationEngine {
             return DataItemManager.CalculateValueAtTime(string.Empty, dataItemName, requestedTime,
                 out flags);
         }
-
-        /// <summary>
-        /// Value at time method.
-        /// </summary>
-        /// <param name="time">The requested time.</param>
-        /// <param name="flags">This argument can be used to set packed flag bits.</param>
-        [SuppressMessage("Microsoft.Design",
-            "CA1045:DoNotPassTypesByReference", MessageId = "1#")]
-        [SuppressMessage("Microsoft.Design",
-            "CA1045:DoNotPassTypesByReference", MessageId = "time",
-            Justification = "Seen as an operator of the main calculation engine.")]
-        [SuppressMessage("Performance", "CA1819:PropertiesShouldNotReturnArrays")]
-        public abstract double CalculateValueAtTime(long? time, out uint flags);
 
         /// <summary>
         /// Allows the calculator to specify in addition to the interpolation flag -

@@ -7,7 +7,7 @@ namespace Brivonor.CalculationEngine
   /// Base for compiled equation evaluators. It holds the current time, index and flags during a
   /// calculation, and a per-calculation cache of statistics, integrals and weighting profiles.
   /// </summary>
-  public abstract class ValueCalculatorBase
+  public abstract partial class ValueCalculatorBase
   {
     #region Protected Constants
     protected const double Pi = 3.141592653589793;
