@@ -62,6 +62,8 @@ namespace Stubs
     private void handle(HttpListenerRequest request, HttpListenerResponse response)
     {
       string name = request.Url.AbsolutePath.Trim('/');
+      // The body is read before any reply, so that none of it is left on the connection.
+      string body = new StreamReader(request.InputStream).ReadToEnd();
       DataPointList dataPoints;
       dataItems.TryGetValue(name, out dataPoints);
 
@@ -74,7 +76,7 @@ namespace Stubs
         DataPointList received;
         try
         {
-          received = new DataPointList(serializer.Deserialize<DataPoint[]>(new StreamReader(request.InputStream).ReadToEnd()), true);
+          received = new DataPointList(serializer.Deserialize<DataPoint[]>(body), true);
         }
         catch (Exception ex)
         {
