@@ -6,7 +6,7 @@ using System.Runtime.Serialization;
 
 namespace Brivonor.CalculationEngine {
     /// <summary>
-    /// A specialized implementation of a SortedList using long as a key and DataPoint as a value - 
+    /// A list of data points kept in time order, at most one point a time - 
     /// specified access is provided for efficient look-up (with and without interpolation/extrapolation).
     /// </summary>
     [KnownType(typeof (DataPoint))]
@@ -65,7 +65,7 @@ namespace Brivonor.CalculationEngine {
 
         public void RemovePoints(IEnumerable<DataPoint> points) {
             foreach (DataPoint item in points) {
-                RemoveRange(item.Time, item.Time);
+                RemovePoint(item.Time);
             }
         }
 
