@@ -71,12 +71,16 @@ namespace Stubs
       {
         reply(response, 401, "No Authorization header was given");
       }
-      else if (request.HttpMethod == "POST" && request.HasEntityBody)
+      else if (request.HttpMethod == "POST")
       {
-        DataPointList received;
+        // A POST with no data (postURL) only makes the item.
+        DataPointList received = new DataPointList();
         try
         {
-          received = new DataPointList(serializer.Deserialize<DataPoint[]>(body), true);
+          if (request.HasEntityBody)
+          {
+            received = new DataPointList(serializer.Deserialize<DataPoint[]>(body), true);
+          }
         }
         catch (Exception ex)
         {
@@ -89,14 +93,6 @@ namespace Stubs
         }
         dataPoints.Merge(received);
         reply(response, 200, ": " + received.Count + " points received, " + dataPoints.Count + " stored");
-      }
-      else if (request.HttpMethod == "POST")
-      {
-        if (dataPoints == null)
-        {
-          dataItems[name] = new DataPointList();
-        }
-        reply(response, 200, "Data item '" + name + "' is there");
       }
       else if (dataPoints == null)
       {
