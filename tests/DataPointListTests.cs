@@ -251,15 +251,19 @@ namespace Tests
     }
 
     [Fact]
-    public void CopyDeepSharesPointsButNotTheList()
+    public void CopyDeepCopiesTheListAndItsPoints()
     {
-      DataPointList list = List(1, 2);
+      DataPointList list = List(4, 8);
 
       DataPointList copy = list.CopyDeep();
-      copy.RemoveAt(0);
 
-      Assert.Same(list[1], copy[0]);
+      Assert.Equal(list[1], copy[1]);
+      Assert.NotSame(list[1], copy[1]);
+      copy[1].Value = 99;
+      copy.RemoveAt(0);
       Assert.Equal(2, list.Count);
+      Assert.Equal(8, list[1].Value);
+      Assert.Equal(8, list.MaxValue);
     }
 
     [Fact]

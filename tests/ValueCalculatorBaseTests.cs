@@ -113,7 +113,7 @@ namespace Tests
     {
       Assert.Equal(4, calculator.Mean(list, 10, 40));
       Assert.Equal(4.5, calculator.Mean(list, 15, 35));
-      Assert.Equal(2, calculator.Mean(DataPointListTests.List(2, double.NaN, 4), 0, 100));
+      Assert.Equal(3, calculator.Mean(DataPointListTests.List(2, double.NaN, 4), 0, 100));
       Assert.Equal(Math.Sqrt(2), calculator.StandardDeviation(list, 10, 40));
       Assert.Equal(6, calculator.Maximum(list, 10, 40));
       Assert.Equal(2, calculator.Minimum(list, 10, 40));

@@ -13,12 +13,11 @@ namespace Brivonor.CalculationEngine {
     [KnownType(typeof (SortedList<long, DataPoint>))]
     public partial class DataPointList {
         /// <summary>
-        /// The new list copies its entries, but DataPoint is a class, so both lists still
-        /// share the same point objects.
+        /// The new list holds a copy of each point, so an edit of one list leaves the other as it was.
         /// </summary>
         public DataPointList CopyDeep() {
             var copy = new DataPointList();
-            copy.DataPoints = new List<DataPoint>(this.DataPoints);
+            copy.DataPoints = this.DataPoints.ConvertAll(dataPoint => new DataPoint(dataPoint));
             return copy;
         }
 

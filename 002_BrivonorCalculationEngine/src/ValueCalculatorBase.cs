@@ -383,17 +383,13 @@ namespace Brivonor.CalculationEngine
             int firstIndex = timeRange.StartIndex;
             int lastIndex = timeRange.EndIndex;
 
-            // Every indexed point is counted, but NaN values add nothing to total, so they pull
-            // the mean toward zero. For example, values 2, NaN and 4 give 6/3 = 2.
-            n += ( lastIndex - firstIndex ) + 1;
-
             for ( int i = firstIndex; i <= lastIndex; i++ )
             {
               DataPoint point = dataPoints[ i ];
 
               double value = point.Value;
 
-              if ( !double.IsNaN( value ) ) { total += value; }
+              if ( !double.IsNaN( value ) ) { total += value; n++; }
             }
           }
 
