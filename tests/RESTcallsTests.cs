@@ -106,5 +106,16 @@ namespace Tests
       Assert.Equal(refusal, rest.returnResultData(url, ""));
       Assert.Equal("Data item 'Flow' does not exist", rest.returnResult(url, Key));
     }
+
+    [Fact]
+    public void WithNoReplyTheErrorMessageComesBack()
+    {
+      server.Stop();
+
+      Assert.NotEmpty(rest.returnResult(url, Key));
+      Assert.NotEmpty(rest.postURL(url, Key));
+      Assert.NotEmpty(rest.setRawData(url, 5, Key, null));
+      Assert.NotEmpty(rest.returnResultData(url, Key));
+    }
   }
 }

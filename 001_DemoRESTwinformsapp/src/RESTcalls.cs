@@ -11,7 +11,7 @@ namespace DemoRESTwinformsapp
 {
   /// <summary>
   /// Each call builds a fresh request; on an HTTP error the server's response body is returned in
-  /// place of a result.
+  /// place of a result, and with no reply at all the exception's message.
   /// </summary>
   class RESTcalls
   {
@@ -33,11 +33,11 @@ namespace DemoRESTwinformsapp
       }
       catch (WebException webex)
       {
-        // webex.Response is null when no reply arrived (timeout, DNS failure), so errorText would
-        // then throw; only HTTP error replies return text here.
+        // webex.Response is null when no reply arrived (timeout, DNS failure); the exception's
+        // message is returned then.
         using (WebResponse resp = webex.Response)
         {
-          s = errorText(resp);
+          s = resp == null ? webex.Message : errorText(resp);
         }
 
       }
@@ -68,7 +68,7 @@ namespace DemoRESTwinformsapp
       {
         using (WebResponse resp = webex.Response)
         {
-          return errorText(resp);
+          return resp == null ? webex.Message : errorText(resp);
         }
       }
       return s;
@@ -129,7 +129,7 @@ namespace DemoRESTwinformsapp
       {
         using (WebResponse resp = webex.Response)
         {
-          return errorText(resp);
+          return resp == null ? webex.Message : errorText(resp);
         }
       }
       return s;
@@ -169,7 +169,7 @@ namespace DemoRESTwinformsapp
       {
         using (WebResponse resp = webex.Response)
         {
-          return errorText(resp);
+          return resp == null ? webex.Message : errorText(resp);
         }
 
       }
