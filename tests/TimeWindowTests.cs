@@ -24,6 +24,7 @@ namespace Tests
       Assert.Equal(new DataPoint(15, 1.5, 1), range.StartDataPoint);
       Assert.Same(list[4], range.EndDataPoint);
       Assert.True(new DataPointTimeRange(list, 0, 50).IsAllData);
+      Assert.True(new DataPointTimeRange(list).IsAllData);
     }
 
     [Fact]
@@ -47,6 +48,7 @@ namespace Tests
       Assert.False(range.HasIndices);
       Assert.Same(DataPoint.Empty, range.StartDataPoint);
       Assert.Same(DataPoint.Empty, range.EndDataPoint);
+      Assert.True(new DataPointTimeRange(new DataPointList()).IsEmpty);
     }
 
     [Fact]

@@ -31,11 +31,11 @@ namespace Brivonor.CalculationEngine
     #endregion
     #region Brief conversion constructor
     /// <summary>
-    /// The list count is passed as times, not indices, because it goes through the long-typed
-    /// constructor.
+    /// The whole list, by the indices of its first and last points; an empty list gives an empty
+    /// range.
     /// </summary>
     public DataPointTimeRange( DataPointList dataPointList )
-    : this( dataPointList, 0, dataPointList.Count - 1 )
+    : this( dataPointList, Math.Min( 0, dataPointList.Count - 1 ), dataPointList.Count - 1 )
     {
     }
     #endregion

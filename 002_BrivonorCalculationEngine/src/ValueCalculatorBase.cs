@@ -73,7 +73,7 @@ namespace Brivonor.CalculationEngine
 
     public DateTime DateTime
     {
-      get  { return new DateTime( m_time ); }
+      get  { return TimeHelper.GetClosestDateTimeFromTicks( m_time ); }
     }
 
     public int Index
@@ -790,7 +790,7 @@ namespace Brivonor.CalculationEngine
 
       public ExponentialProfile( double exponentMultiplier, int count )
       {
-        if ( count < 2 ) { throw new ArgumentNullException( "At least 2 weightings are required" ); }
+        if ( count < 2 ) { throw new ArgumentOutOfRangeException( "count", "At least 2 weightings are required" ); }
 
         m_exponentMultiplier = exponentMultiplier;
         m_count = count; // Number of data points to apply weighting to
@@ -841,7 +841,7 @@ namespace Brivonor.CalculationEngine
 
       public LinearProfile( double start, double end, int count )
       {
-        if ( count < 2 ) { throw new ArgumentNullException( "At least 2 weightings are required" ); }
+        if ( count < 2 ) { throw new ArgumentOutOfRangeException( "count", "At least 2 weightings are required" ); }
 
         m_start = start;     // What we start with
         m_end = end;        // What we end with
