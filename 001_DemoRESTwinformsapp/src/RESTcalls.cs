@@ -33,11 +33,9 @@ namespace DemoRESTwinformsapp
       }
       catch (WebException webex)
       {
-        // webex.Response is null when no reply arrived (timeout, DNS failure); the exception's
-        // message is returned then.
         using (WebResponse resp = webex.Response)
         {
-          s = resp == null ? webex.Message : errorText(resp);
+          s = errorText(webex);
         }
 
       }
@@ -68,7 +66,7 @@ namespace DemoRESTwinformsapp
       {
         using (WebResponse resp = webex.Response)
         {
-          return resp == null ? webex.Message : errorText(resp);
+          return errorText(webex);
         }
       }
       return s;
@@ -129,16 +127,22 @@ namespace DemoRESTwinformsapp
       {
         using (WebResponse resp = webex.Response)
         {
-          return resp == null ? webex.Message : errorText(resp);
+          return errorText(webex);
         }
       }
       return s;
     } // end setRawData
 
-    private string errorText(WebResponse response)
+    private string errorText(WebException webex)
     {
+      // webex.Response is null when no reply arrived (timeout, DNS failure); the exception's
+      // message is returned then.
+      if (webex.Response == null)
+      {
+        return webex.Message;
+      }
       string s = "";
-      using (Stream errStream = response.GetResponseStream())
+      using (Stream errStream = webex.Response.GetResponseStream())
       {
         s = new StreamReader(errStream).ReadToEnd();
       }
@@ -169,7 +173,7 @@ namespace DemoRESTwinformsapp
       {
         using (WebResponse resp = webex.Response)
         {
-          return resp == null ? webex.Message : errorText(resp);
+          return errorText(webex);
         }
 
       }
