@@ -86,9 +86,9 @@ namespace DemoRESTwinformsapp
         data = new DataPointList();
         for (int i = 0; i < numberOfPoints; i++)
         {
-          // Points are one hour apart starting now, values in [0, 100), flags 0; five points span
+          // Points are one hour apart starting now, values in [0, 100), no flags; five points span
           // four hours.
-          data.Add(new DataPoint(DateTime.Now.AddHours(i).Ticks, r.NextDouble() * 100, 0));
+          data.Add(new DataPoint(DateTime.Now.AddHours(i).Ticks, r.NextDouble() * 100, DataPoint.NoFlags));
         }
         
         }

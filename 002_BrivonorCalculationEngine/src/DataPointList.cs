@@ -69,8 +69,8 @@ namespace Brivonor.CalculationEngine
       // Unity spans the full DateTime tick range with a value of 1.0 at both ends, so
       // interpolation anywhere inside it gives 1.0.
       Unity = new DataPointList(new DataPoint[] { 
-                                                  new DataPoint(DateTime.MinValue.Ticks, 1.0D, 0),
-                                                  new DataPoint(DateTime.MaxValue.Ticks, 1.0D, 0) 
+                                                  new DataPoint(DateTime.MinValue.Ticks, 1.0D, DataPoint.NoFlags),
+                                                  new DataPoint(DateTime.MaxValue.Ticks, 1.0D, DataPoint.NoFlags) 
                                                 });
 
     }
@@ -566,7 +566,7 @@ namespace Brivonor.CalculationEngine
               // copy the source end point.
               if (copyMode == DataPointListCopyMode.DeepWithTimesOnly || copyMode == DataPointListCopyMode.DeepWithTimesAndFlagsOnly)
               {
-                m_dataPoints.Add(new DataPoint(startDataPoint.Time, defaultValue, 0));
+                m_dataPoints.Add(new DataPoint(startDataPoint.Time, defaultValue, DataPoint.NoFlags));
               }
               else
               {
@@ -592,7 +592,7 @@ namespace Brivonor.CalculationEngine
               case DataPointListCopyMode.DeepWithTimesOnly:
                 for (int i = startIndex; i <= endIndex; i++)
                 {
-                  m_dataPoints.Add(new DataPoint(sourceDataPointList[i].Time, defaultValue, 0));
+                  m_dataPoints.Add(new DataPoint(sourceDataPointList[i].Time, defaultValue, DataPoint.NoFlags));
                 }
                 break;
 
@@ -626,7 +626,7 @@ namespace Brivonor.CalculationEngine
               {
                 if (copyMode == DataPointListCopyMode.DeepWithTimesOnly || copyMode == DataPointListCopyMode.DeepWithTimesAndFlagsOnly)
                 {
-                  m_dataPoints.Add(new DataPoint(endDataPoint.Time, defaultValue, 0));
+                  m_dataPoints.Add(new DataPoint(endDataPoint.Time, defaultValue, DataPoint.NoFlags));
                 }
                 else
                 {
@@ -721,7 +721,7 @@ namespace Brivonor.CalculationEngine
     public void SetValueAtTime(long time, double? value, uint? flags)
     {
       // A probe point carries only the time, because the comparer ignores value and flags.
-      int index = m_dataPoints.BinarySearch(new DataPoint(time, 0D, 0), m_dataPointTimeComparer);
+      int index = m_dataPoints.BinarySearch(new DataPoint(time, 0D, DataPoint.NoFlags), m_dataPointTimeComparer);
 
       if (index >= 0)
       {
@@ -785,7 +785,7 @@ namespace Brivonor.CalculationEngine
     /// <returns>-1 if no match is found</returns>
     public int GetIndexAtTime(long time, TimeMatch matchType)
     {
-      int index = m_dataPoints.BinarySearch(new DataPoint(time, 0D, 0), m_dataPointTimeComparer);
+      int index = m_dataPoints.BinarySearch(new DataPoint(time, 0D, DataPoint.NoFlags), m_dataPointTimeComparer);
 
       if (index < 0) //this indicates that we were not an exact match - need to worry about type of matching.
       {
@@ -874,7 +874,7 @@ namespace Brivonor.CalculationEngine
     {
       double value = Double.NaN;
 
-      int index = m_dataPoints.BinarySearch(new DataPoint(time, 0D, 0), m_dataPointTimeComparer);
+      int index = m_dataPoints.BinarySearch(new DataPoint(time, 0D, DataPoint.NoFlags), m_dataPointTimeComparer);
 
       if (index >= 0)
       {

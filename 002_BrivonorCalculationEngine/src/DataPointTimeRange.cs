@@ -135,8 +135,8 @@ namespace Brivonor.CalculationEngine
           if ( !IsEmpty )
           {
             // When the window edge falls between points, a point interpolated at that time is made
-            // with flag 1.
-            if ( IsStartInterpolated ) { m_startDataPoint = new DataPoint( m_adjustedStartTime, m_dataPoints.GetValueAtTime( m_adjustedStartTime ), 1u ); }
+            // with the interpolated flag.
+            if ( IsStartInterpolated ) { m_startDataPoint = new DataPoint( m_adjustedStartTime, m_dataPoints.GetValueAtTime( m_adjustedStartTime ), DataPoint.InterpolatedFlag ); }
             else { m_startDataPoint = m_dataPoints[ m_startIndex ]; }
           }
 
@@ -156,7 +156,7 @@ namespace Brivonor.CalculationEngine
 
           if ( !IsEmpty )
           {
-            if ( IsEndInterpolated ) { m_endDataPoint = new DataPoint( m_adjustedEndTime, m_dataPoints.GetValueAtTime( m_adjustedEndTime ), 1u ); }
+            if ( IsEndInterpolated ) { m_endDataPoint = new DataPoint( m_adjustedEndTime, m_dataPoints.GetValueAtTime( m_adjustedEndTime ), DataPoint.InterpolatedFlag ); }
             else { m_endDataPoint = m_dataPoints[ m_endIndex ]; }
           }
 

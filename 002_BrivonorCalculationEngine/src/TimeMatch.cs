@@ -30,12 +30,12 @@ namespace Brivonor.CalculationEngine {
         /// This flag indicates that an exact match with the time passed in
         /// or the first data point before should be returned.
         /// </summary>
-        ClosestPrevious = (1 << 0) | (1 << 1),
+        ClosestPrevious = Exact | Previous,
 
         /// <summary>
         /// This flag indicates that an exact match with the time passed in
         /// or the first data point after should be returned.
         /// </summary>
-        ClosestNext = (1 << 0) | (1 << 2),
+        ClosestNext = Exact | Next,
     }
 }

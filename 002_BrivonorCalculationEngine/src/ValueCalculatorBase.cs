@@ -10,7 +10,7 @@ namespace Brivonor.CalculationEngine
   public abstract partial class ValueCalculatorBase
   {
     #region Protected Constants
-    protected const double Pi = 3.141592653589793;
+    protected const double Pi = Math.PI;
     #endregion
 
     #region Private Fields
@@ -99,7 +99,7 @@ namespace Brivonor.CalculationEngine
 
     protected virtual uint DefaultFlags
     {
-      get { return 0x00000000; }
+      get { return DataPoint.NoFlags; }
     }
     #endregion
        
@@ -690,7 +690,7 @@ namespace Brivonor.CalculationEngine
 
             if ( priorDataPoint != DataPoint.Empty ) { total += TwoPointIntegral( priorDataPoint.Time, priorDataPoint.Value, currentDataPoint.Time, dataPoints[ index ].Value ); }
 
-            integralDataPoints.SetValueAtIndex( index, total, ( currentDataPoint.Flags & 1u ) == 1u ? 1u : 0u );
+            integralDataPoints.SetValueAtIndex( index, total, ( currentDataPoint.Flags & DataPoint.InterpolatedFlag ) == DataPoint.InterpolatedFlag ? DataPoint.InterpolatedFlag : DataPoint.NoFlags );
             priorDataPoint = dataPoints[ index ];
           }
 
