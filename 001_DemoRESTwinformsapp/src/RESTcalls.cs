@@ -33,7 +33,7 @@ namespace DemoRESTwinformsapp
       }
       catch (WebException webex)
       {
-        using (WebResponse resp = webex.Response)
+        using (webex.Response)
         {
           s = errorText(webex);
         }
@@ -64,7 +64,7 @@ namespace DemoRESTwinformsapp
          
       catch (WebException webex)
       {
-        using (WebResponse resp = webex.Response)
+        using (webex.Response)
         {
           return errorText(webex);
         }
@@ -125,7 +125,7 @@ namespace DemoRESTwinformsapp
       }
       catch (WebException webex)
       {
-        using (WebResponse resp = webex.Response)
+        using (webex.Response)
         {
           return errorText(webex);
         }
@@ -171,7 +171,7 @@ namespace DemoRESTwinformsapp
       }
       catch (WebException webex)
       {
-        using (WebResponse resp = webex.Response)
+        using (webex.Response)
         {
           return errorText(webex);
         }

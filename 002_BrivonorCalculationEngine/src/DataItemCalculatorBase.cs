@@ -156,10 +156,10 @@ namespace Brivonor.CalculationEngine
 
         if ( description != null ) { m_lastProgressDescription = description; }
 
-        double y = ( double )( count - 1 );
+        double lastIndex = count - 1;
         // With count of 0 or 1 the division would be meaningless, so progress is reported as 0.
-        if ( y <= 0.0 ) { DataItem.SetCalculationProgress( 0.0, m_lastProgressDescription ); }
-        else { DataItem.SetCalculationProgress( ( progressOffset + ( ( ( double )index / y ) * progressRange ) ), m_lastProgressDescription ); }
+        if ( lastIndex <= 0.0 ) { DataItem.SetCalculationProgress( 0.0, m_lastProgressDescription ); }
+        else { DataItem.SetCalculationProgress( ( progressOffset + ( ( index / lastIndex ) * progressRange ) ), m_lastProgressDescription ); }
       }
     }
     #endregion

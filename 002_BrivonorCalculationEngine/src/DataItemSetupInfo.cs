@@ -28,7 +28,7 @@ namespace Brivonor.CalculationEngine
     /// Creates a record with IsCalculated false, no equation or templates, and IsReadOnly true.
     /// </summary>
     public DataItemSetupInfo( string name )
-    : this( name, (string[])null )
+    : this( name, null )
     {
     }
 
