@@ -212,6 +212,6 @@ namespace DemoRESTwinformsapp
     public string Value { get { return _value; } set { _value = value; } }
     public string Flags { get { return _flags; } set { _flags = value; } }
 
-  } // end class dataPoint
+  } // end class jsonDataPoint
 
 } // end namespace

@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 
 namespace Brivonor.CalculationEngine {
     /// <summary>
-    /// Calculation exception, wraps internal exception when calling Calculature method.
+    /// Calculation exception, wraps internal exception when calling a Calculate method.
     /// </summary>
     public class CalculationException : Exception {
         /// <summary>

@@ -101,7 +101,7 @@ namespace Brivonor.CalculationEngine {
             set { m_flags = value; }
         }
 
-        #region IDataPoint Members
+        #region Equality Members
 
         /// <summary>
         /// Returns true if other is the same as this.
@@ -136,6 +136,6 @@ namespace Brivonor.CalculationEngine {
             return !object.Equals(first, second);
         }
 
-        #endregion IDataPoint Members
+        #endregion Equality Members
     }
 }

@@ -8,7 +8,7 @@ namespace Brivonor.CalculationEngine
   /// </summary>
   public class DataPointTimeRange
   {
-    #region Verbose conversion constructor
+    #region Time window constructor
     public DataPointTimeRange( DataPointList dataPointList, long desiredStartTime, long desiredEndTime )
     {
       if ( dataPointList == null ) { throw new ArgumentNullException( "dataPointList" ); }
@@ -29,7 +29,7 @@ namespace Brivonor.CalculationEngine
       }
     }
     #endregion
-    #region Brief conversion constructor
+    #region Whole list constructor
     /// <summary>
     /// The whole list, by the indices of its first and last points; an empty list gives an empty
     /// range.
@@ -39,7 +39,7 @@ namespace Brivonor.CalculationEngine
     {
     }
     #endregion
-    #region Construction funnel
+    #region Index constructors
     public static DataPointTimeRange FromIndices( DataPointList dataPointList, int startIndex, int endIndex )
     {
       return new DataPointTimeRange( dataPointList, startIndex, endIndex );
