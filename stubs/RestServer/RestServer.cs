@@ -1,5 +1,5 @@
 // Stand-in for the calculation engine's REST service, which can't be had here. It serves what
-// RESTcalls in 001_DemoRESTwinformsapp sends and expects, and nothing more: one DataPointList per
+// RESTcalls in DemoRESTwinformsapp sends and expects, and nothing more: one DataPointList per
 // data item, the item named by the URL's path, kept in memory.
 using System;
 using System.Collections.Generic;
